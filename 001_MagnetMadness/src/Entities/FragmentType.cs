@@ -1,0 +1,11 @@
+namespace MagnetMadness.Entities
+{
+    /// <summary>
+    /// Sizes of fragment.
+    /// </summary>
+    public enum FragmentType
+    {
+        Small,
+        Large
+    }
+}

@@ -1,0 +1,11 @@
+namespace MagnetMadness.Entities
+{
+    /// <summary>
+    /// Colours a platform can take.
+    /// </summary>
+    public enum PlatformColour
+    {
+        Blue,
+        Orange
+    }
+}

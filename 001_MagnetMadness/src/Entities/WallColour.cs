@@ -1,0 +1,11 @@
+namespace MagnetMadness.Entities
+{
+    /// <summary>
+    /// Colours a wall can take.
+    /// </summary>
+    enum WallColour
+    {
+        Blue,
+        Orange
+    }
+}
