@@ -69,7 +69,7 @@ namespace MagnetMadness.Entities
             float height1 = 0;
             for (int i = 0; i < this._fragmets.Length; i++)
             {
-                FragmentType fragType = i == this._fragmets.Length - 1 ? FragmentType.Big : FragmentType.Small;
+                FragmentType fragType = i == this._fragmets.Length - 1 ? FragmentType.Large : FragmentType.Small;
 
                 // Stacks fragments at one-height-plus-35 steps centred on 0, so index 2 sits at y
                 // = 0. The last, big fragment is raised a further 32.

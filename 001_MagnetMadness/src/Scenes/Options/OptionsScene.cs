@@ -3,7 +3,7 @@ using System.Linq;
 using Autofac;
 using CocosSharp;
 using MagnetMadness.Entities;
-using MagnetMadness.Scenes.Game;
+using MagnetMadness.Scenes.InGame;
 using MagnetMadness.Scenes.Store;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,7 +1,7 @@
 using Autofac;
 using CocosSharp;
 using MagnetMadness.Entities;
-using MagnetMadness.Scenes.Game;
+using MagnetMadness.Scenes.InGame;
 using System.Linq;
 
 namespace MagnetMadness.Scenes.Store

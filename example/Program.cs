@@ -1,0 +1,19 @@
+using System;
+
+namespace MagnetMadness.Example
+{
+    /// <summary>
+    /// Starts the app as Android would, with its files in the folder given on the command line
+    /// (else ./files), and feeds it what a player types.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            var host = new AppHost(args.Length > 0 ? args[0] : "files");
+            host.Start();
+            Console.WriteLine("[scene] " + host.SceneName);
+            host.Run(Console.In, Console.Out);
+        }
+    }
+}
