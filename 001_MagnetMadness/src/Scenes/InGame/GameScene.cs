@@ -521,16 +521,14 @@ namespace MagnetMadness.Scenes.InGame
                     // score is used.
                     currentState.GoldAmount += Score;
                     _gameService.SubmitScore(Score);
-                    HandleAchievements();
 
-                    // A score of zero never counts as a new best. With BestScore at 0 and Score at
-                    // 0, the second test fails but the first is true, so 0 is stored again and the
-                    // best-score action still runs.
-                    if (currentState.BestScore == 0 || currentState.BestScore < Score)
+                    // A score of zero never counts as a new best.
+                    if (currentState.BestScore < Score)
                     {
                         currentState.BestScore = Score;
                         _loseLayer.RunNewBestScoreAction();
                     }
+                    HandleAchievements();
 
                     _loseLayer.DisplayedScore = Score;
                     _loseLayer.DisplayedBestScore = currentState.BestScore;
