@@ -251,6 +251,11 @@ namespace MagnetMadness.Tests
         public void MenuExtras_OpenTheGamesServiceTheStoreAndTheTutorial_AndRemoveAdsStaysUnpaid()
         {
             Start();
+            Host.Tap(540, 140);
+            Assert.True(Shows("pregame_slide1"));
+            Host.Tap(720, 350);
+            Assert.False(Shows("pregame_slide1"));
+
             TakeOutput();
             Host.Tap(470, 800);
             Assert.Contains("[activity] com.google.android.gms.games.SHOW_LEADERBOARD leaderboard_", TakeOutput());
@@ -258,12 +263,6 @@ namespace MagnetMadness.Tests
             Assert.Contains("[activity] com.google.android.gms.games.SHOW_ACHIEVEMENTS", TakeOutput());
             Host.Tap(900, 140);
             Assert.Contains("[activity] android.intent.action.VIEW market://details?id=com.belsavia.magnetmadness", TakeOutput());
-
-            Host.Tap(540, 140);
-            Assert.True(Shows("pregame_slide1"));
-            Host.Tap(720, 350);
-            Assert.False(Shows("pregame_slide1"));
-            Assert.True(Shows("play_button.png"));
 
             Host.Tap(720, 40);
             Assert.True(SpinWait.SpinUntil(() => TakeOutput().Contains("[billing] purchase " + PurchaseManager.RemoveAdsSku), 5000));

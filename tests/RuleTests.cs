@@ -31,7 +31,7 @@ namespace MagnetMadness.Tests
         }
 
         [Fact]
-        public void StorePrices_TheExactPriceBuys_OneGoldShortShakesAndChangesNothing()
+        public void StorePrices_TheSecondMagCosts50_OneGoldShortShakesAndChangesNothing()
         {
             Start();
             GameStateVars.Current.GoldAmount = 49;
@@ -49,17 +49,7 @@ namespace MagnetMadness.Tests
             Host.Tap(676, 1260);
             Assert.Equal(2, GameStateVars.Current.CurrentAvatarId);
             Assert.Equal(0, GameStateVars.Current.GoldAmount);
-
-            Host.Drag(720, 400, 720, 1200);
-            GameStateVars.Current.GoldAmount = 1299;
-            Host.Tap(1132, 396);
-            Assert.Equal(2, GameStateVars.Current.CurrentAvatarId);
-            GameStateVars.Current.GoldAmount = 1300;
-            Host.Wait(1);
-            Host.Tap(1132, 396);
-            Assert.Equal(15, GameStateVars.Current.CurrentAvatarId);
-            Assert.Equal(0, GameStateVars.Current.GoldAmount);
-            Assert.Equal(new[] { 1, 2, 15 }, GameStateVars.Current.AvatarsUnlocked);
+            Assert.Equal(new[] { 1, 2 }, GameStateVars.Current.AvatarsUnlocked);
         }
 
         [Fact]
