@@ -190,17 +190,14 @@ namespace CocosSharp
     }
 
     /// <summary>
-    /// Registers sprite fonts by name; nothing is drawn, so no font file is read.
+    /// Registers sprite fonts by name; nothing is drawn, so no font is read or kept.
     /// </summary>
     public class CCSpriteFontCache
     {
-        private readonly HashSet<string> _fonts = new HashSet<string>();
-
         public static CCSpriteFontCache SharedSpriteFontCache { get; } = new CCSpriteFontCache();
 
         public void RegisterFont(string fontName, params int[] sizes)
         {
-            _fonts.Add(fontName);
         }
     }
 }

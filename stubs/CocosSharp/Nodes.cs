@@ -138,17 +138,16 @@ namespace CocosSharp
     }
 
     /// <summary>
-    /// A particle emitter that keeps its settings and whether it emits.
+    /// A particle emitter that keeps its settings; it emits nothing, so stopping and restarting it
+    /// change nothing.
     /// </summary>
     public class CCParticleSystem : CCNode
     {
         public CCParticleSystem(CCPoint position)
         {
             Position = position;
-            IsActive = true;
         }
 
-        public bool IsActive { get; private set; }
         public CCBlendFunc BlendFunc { get; set; }
         public bool AutoRemoveOnFinish { get; set; }
         public int TotalParticles { get; set; }
@@ -171,12 +170,10 @@ namespace CocosSharp
 
         public void StopSystem()
         {
-            IsActive = false;
         }
 
         public void ResetSystem()
         {
-            IsActive = true;
         }
     }
 
