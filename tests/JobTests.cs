@@ -91,7 +91,16 @@ namespace MagnetMadness.Tests
             Assert.Contains("[sound] orb_collect", TakeOutput());
 
             LoseRound();
-            Assert.Contains("[sound] avatar_death", TakeOutput());
+            string log = TakeOutput();
+            Assert.Contains("[sound] avatar_death", log);
+            // Resting, the magnet may meet a laser before it misses an orb: then it plays again.
+            for (int round = 1; !log.Contains("character=MissedOrb"); round++)
+            {
+                Assert.True(round < 10);
+                Host.Tap(720, 550);
+                LoseRound();
+                log = TakeOutput();
+            }
         }
 
         [Fact]
@@ -209,11 +218,13 @@ namespace MagnetMadness.Tests
         public void Store_BuysWithEnoughGold_ShakesWithout_WearsOwnedMags_ScrollsAndGoesBack()
         {
             Start();
-            GameStateVars.Current.GoldAmount = 1200;
+            GameStateVars.Current.GoldAmount = 1250;
             Host.Tap(270, 900);
             Host.Frame();
             Assert.Equal("StoreScene", Host.SceneName);
-            Assert.True(Shows("1200"));
+            Assert.True(Shows("1250"));
+            Host.Tap(676, 1260);
+            Assert.Equal(1200, GameStateVars.Current.GoldAmount);
 
             Host.Tap(1132, 1260);
             Assert.Equal(3, GameStateVars.Current.CurrentAvatarId);
@@ -235,7 +246,7 @@ namespace MagnetMadness.Tests
             Host.Tap(1132, 396);
             Host.Wait(0.1f);
             Assert.NotEqual(0, lastPadlock.PositionX);
-            Assert.Equal(new[] { 1, 3, 13 }, GameStateVars.Current.AvatarsUnlocked);
+            Assert.Equal(new[] { 1, 2, 3, 13 }, GameStateVars.Current.AvatarsUnlocked);
 
             Host.Drag(720, 1200, 720, 400);
             Host.Tap(200, 2300);
@@ -265,11 +276,12 @@ namespace MagnetMadness.Tests
             Assert.Contains("[activity] android.intent.action.VIEW market://details?id=com.belsavia.magnetmadness", TakeOutput());
 
             Host.Tap(720, 40);
-            Assert.True(SpinWait.SpinUntil(() => TakeOutput().Contains("[billing] purchase " + PurchaseManager.RemoveAdsSku), 5000));
+            string log = "";
+            Assert.True(SpinWait.SpinUntil(() => (log += TakeOutput()).Contains("[billing] purchase " + PurchaseManager.RemoveAdsSku), 5000));
             Thread.Sleep(100);
             Assert.False(PurchaseManager.IsRemoveAdsPurchased);
             Assert.True(Shows("no_ads.png"));
-            Assert.DoesNotContain("[ad] banner gone", TakeOutput());
+            Assert.DoesNotContain("[ad] banner gone", log + TakeOutput());
 
             Build.Manufacturer = "Amazon";
             Restart();

@@ -10,26 +10,34 @@ namespace MagnetMadness.Tests
 {
     /// <summary>
     /// Plays a round as a player would, watching the screen: before each frame it taps so the magnet
-    /// swings under the lowest orb or fragment coming down, and out of the way of lasers and bad orbs.
+    /// swings under the lowest orb or fragment coming down, and out of the way of lasers and bad orbs,
+    /// except the kind of hazard that it is told to steer into.
     /// </summary>
     internal static class Player
     {
-        public static bool PlayUntil(AppHost host, Func<bool> goal, float seconds)
+        public enum Hazard
+        {
+            None,
+            Laser,
+            BadOrb
+        }
+
+        public static bool PlayUntil(AppHost host, Func<bool> goal, float seconds, Hazard chase = Hazard.None)
         {
             for (int frame = 0; frame < seconds * 60 && !goal(); frame++)
             {
-                Steer(host);
+                Steer(host, chase);
                 host.Frame();
             }
             return goal();
         }
 
-        private static void Steer(AppHost host)
+        private static void Steer(AppHost host, Hazard chase)
         {
             var layer = host.RunningScene.Children.First(c => c.Children.OfType<Avatar>().Any());
             var avatar = layer.Children.OfType<Avatar>().First();
             var magnet = avatar.CollisionRect;
-            var coming = new List<(CCRect Box, bool Hazard, float Speed)>();
+            var coming = new List<(CCRect Box, Hazard Kind, float Speed)>();
             foreach (var wave in layer.Children.OfType<Wave>())
             {
                 float speed = -wave.Velocity.Y;
@@ -38,23 +46,23 @@ namespace MagnetMadness.Tests
                     var orb = child as Orb;
                     if (orb != null)
                     {
-                        coming.Add((orb.BoundingBox, orb.Type == OrbType.Bad, speed));
+                        coming.Add((orb.BoundingBox, orb.Type == OrbType.Bad ? Hazard.BadOrb : Hazard.None, speed));
                     }
                     else if (child is FragmentCluster)
                     {
-                        coming.AddRange(child.Children.OfType<Fragment>().Where(f => !f.IsAcquired).Select(f => (f.BoundingBoxTransformedToWorld, false, speed)));
+                        coming.AddRange(child.Children.OfType<Fragment>().Where(f => !f.IsAcquired).Select(f => (f.BoundingBoxTransformedToWorld, Hazard.None, speed)));
                     }
                     else if (child is Laser)
                     {
                         // The part of the laser that hits (Laser.CheckCollision).
                         var box = child.Children.OfType<CCSprite>().First().BoundingBoxTransformedToWorld;
-                        coming.Add((new CCRect(box.MinX + 50, box.MinY + 50, box.Size.Width - 100, box.Size.Height - 80), true, speed));
+                        coming.Add((new CCRect(box.MinX + 50, box.MinY + 50, box.Size.Width - 100, box.Size.Height - 80), Hazard.Laser, speed));
                     }
                 }
             }
             coming = coming.Where(c => c.Box.MaxY > magnet.MinY).OrderBy(c => c.Box.MinY).ToList();
-            var target = coming.FirstOrDefault(c => !c.Hazard);
-            var hazard = coming.FirstOrDefault(c => c.Hazard);
+            var target = coming.FirstOrDefault(c => c.Kind == Hazard.None || c.Kind == chase);
+            var hazard = coming.FirstOrDefault(c => c.Kind != Hazard.None && c.Kind != chase);
             float x = magnet.Center.X;
             float goal = target.Speed > 0 ? target.Box.Center.X : x;
             if (hazard.Speed > 0 && (target.Speed == 0 || hazard.Box.MinY < target.Box.MinY))

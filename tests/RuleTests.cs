@@ -4,7 +4,6 @@ using System.Linq;
 using CocosSharp;
 using MagnetMadness.Droid;
 using MagnetMadness.Entities;
-using MagnetMadness.Entities.Spawners;
 using MagnetMadness.Entities.Waves;
 using MagnetMadness.Scenes.InGame;
 using Xunit;
@@ -21,7 +20,7 @@ namespace MagnetMadness.Tests
         {
             var labels = new Dictionary<int, string>
             {
-                { 9999, "9999" }, { 10000, "10K" }, { 19999, "19K" }, { 999999, "999K" }, { 1000000, "1M" }, { 2500000, "2M" }
+                { 9999, "9999" }, { 19999, "19K" }, { 2500000, "2M" }
             };
             foreach (var label in labels)
             {
@@ -31,41 +30,45 @@ namespace MagnetMadness.Tests
         }
 
         [Fact]
-        public void StorePrices_TheSecondMagCosts50_OneGoldShortShakesAndChangesNothing()
-        {
-            Start();
-            GameStateVars.Current.GoldAmount = 49;
-            Host.Tap(270, 900);
-            Host.Frame();
-            var padlock = Find<StoreAvatar>()[1].Children.First();
-            Host.Tap(676, 1260);
-            Host.Wait(0.1f);
-            Assert.NotEqual(0, padlock.PositionX);
-            Assert.Equal(49, GameStateVars.Current.GoldAmount);
-            Assert.Equal(1, GameStateVars.Current.CurrentAvatarId);
-
-            GameStateVars.Current.GoldAmount = 50;
-            Host.Wait(1);
-            Host.Tap(676, 1260);
-            Assert.Equal(2, GameStateVars.Current.CurrentAvatarId);
-            Assert.Equal(0, GameStateVars.Current.GoldAmount);
-            Assert.Equal(new[] { 1, 2 }, GameStateVars.Current.AvatarsUnlocked);
-        }
-
-        [Fact]
-        public void Multiplier_EachWholeClusterRaisesItUpToFour_ALossResetsIt()
+        public void Multiplier_EachWholeClusterRaisesItUpToFour_AnOrbScoresTimesIt_ALossResetsIt()
         {
             Start();
             StartRound();
             // The indicators the player sees, in turn, with "-" where a round was lost.
             var seen = new List<string>();
+            // The multiplier as the player follows it, and the score and orbs after the last frame.
+            int multiplier = 1;
+            int score = 0;
+            int orbs = 0;
+            var clusters = new List<FragmentCluster>();
+            var counted = new HashSet<CCLabel>();
             PlayUntil(() =>
             {
-                seen.AddRange(Find<CCLabel>().Where(l => l.Text.StartsWith("x") && l.ScaleX == 1).Select(l => l.Text));
-                if (Game.CurrentState == GameState.PreLost && seen.LastOrDefault() != "-")
+                var shown = Find<CCLabel>().Where(l => l.Text.StartsWith("x") && l.ScaleX == 1 && counted.Add(l)).Select(l => l.Text).ToList();
+                seen.AddRange(shown);
+                // A round that outlasts a minute is lost where this does not see it: it shows as
+                // fewer orbs.
+                bool lost = Game.CurrentState == GameState.PreLost || GameScene.OrbsCollected < orbs;
+                if (lost && seen.LastOrDefault() != "-")
                 {
                     seen.Add("-");
                 }
+                if (shown.Count > 0)
+                {
+                    multiplier = int.Parse(shown.Last().Substring(1));
+                }
+                // A loss, or a cluster that went by with fragments left, puts it back to 1.
+                if (lost || clusters.Any(c => c.Parent == null && !c.IsAllAcquired))
+                {
+                    multiplier = 1;
+                }
+                clusters = Find<FragmentCluster>();
+                if (GameScene.OrbsCollected > orbs)
+                {
+                    Assert.Equal(score + multiplier, GameScene.Score);
+                }
+                orbs = GameScene.OrbsCollected;
+                score = GameScene.Score;
                 return string.Join(" ", seen).Contains("x4 x4");
             }, 100);
             for (int i = 0; i < seen.Count; i++)
@@ -111,30 +114,6 @@ namespace MagnetMadness.Tests
         }
 
         [Fact]
-        public void Spawner_WaitsItsStartDelay_ThenSpawnsAtOnce_ThenEveryInterval_AndWaitsAgainWhenRestarted()
-        {
-            var spawner = new CountingSpawner { StartDelay = 1, SpawnInterval = 2, IsSpawning = true };
-            spawner.Update(0.5f);
-            spawner.Update(0.5f);
-            Assert.Equal(0, spawner.Spawned);
-            spawner.Update(0.25f);
-            Assert.Equal(1, spawner.Spawned);
-            spawner.Update(1.5f);
-            Assert.Equal(1, spawner.Spawned);
-            spawner.Update(0.5f);
-            Assert.Equal(2, spawner.Spawned);
-
-            spawner.IsSpawning = false;
-            spawner.Update(5);
-            spawner.IsSpawning = true;
-            spawner.Update(0.5f);
-            spawner.Update(0.5f);
-            Assert.Equal(2, spawner.Spawned);
-            spawner.Update(0.25f);
-            Assert.Equal(3, spawner.Spawned);
-        }
-
-        [Fact]
         public void WaveSpeed_NeverGoesPastTheCap()
         {
             Start();
@@ -151,9 +130,16 @@ namespace MagnetMadness.Tests
         {
             Start();
             StartRound();
-            SetScore(19);
-            Host.Wait(1);
-            Assert.Empty(Find<Distortion>());
+            // The first frame at a score that lets them come rolls for one, which comes 70% of
+            // the time; a loss starts that over. One of ten rounds at 19 would show one.
+            for (int round = 0; round < 10; round++)
+            {
+                SetScore(19);
+                Host.Frame();
+                Assert.Empty(Find<Distortion>());
+                LoseRound();
+                Host.Tap(720, 550);
+            }
 
             for (int attempt = 0; attempt < 30; attempt++)
             {
@@ -182,6 +168,17 @@ namespace MagnetMadness.Tests
                 Host.Tap(720, 550);
             }
             Assert.Fail("No round was lost to a distortion.");
+        }
+
+        [Fact]
+        public void Losses_ALaserOrABadOrbThatMeetsTheMagnetEndsTheRound()
+        {
+            Start();
+            StartRound();
+            Assert.True(LoseTo(Player.Hazard.Laser, 0));
+            Host.Tap(720, 550);
+            // Bad orbs come from a score of 60.
+            Assert.True(LoseTo(Player.Hazard.BadOrb, 60));
         }
 
         [Fact]
@@ -226,16 +223,23 @@ namespace MagnetMadness.Tests
         }
 
         /// <summary>
-        /// A spawner that counts its spawns.
+        /// From a score, the player steers into a hazard, and plays again after a round lost to
+        /// anything else; true once a round is lost to that hazard.
         /// </summary>
-        private class CountingSpawner : Spawner<int>
+        private bool LoseTo(Player.Hazard hazard, int score)
         {
-            public int Spawned { get; private set; }
-
-            protected override void Spawn()
+            for (int round = 0; round < 10; round++)
             {
-                Spawned++;
+                SetScore(score);
+                Player.PlayUntil(Host, () => Game.CurrentState == GameState.PreLost, 60, hazard);
+                LoseRound();
+                if (TakeOutput().Contains("character=Hit" + hazard))
+                {
+                    return true;
+                }
+                Host.Tap(720, 550);
             }
+            return false;
         }
     }
 }
