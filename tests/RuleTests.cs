@@ -179,6 +179,16 @@ namespace MagnetMadness.Tests
             Host.Tap(720, 550);
             // Bad orbs come from a score of 60.
             Assert.True(LoseTo(Player.Hazard.BadOrb, 60));
+
+            // The next round starts at 0, so its first waves hold no bad orb.
+            for (int round = 0; round < 100; round++)
+            {
+                Host.Tap(720, 550);
+                Host.Frame();
+                Assert.DoesNotContain(Find<Orb>(), orb => orb.Type == OrbType.Bad);
+                SetScore(60);
+                LoseRound();
+            }
         }
 
         [Fact]
@@ -228,7 +238,7 @@ namespace MagnetMadness.Tests
         /// </summary>
         private bool LoseTo(Player.Hazard hazard, int score)
         {
-            for (int round = 0; round < 10; round++)
+            for (int round = 0; round < 40; round++)
             {
                 SetScore(score);
                 Player.PlayUntil(Host, () => Game.CurrentState == GameState.PreLost, 60, hazard);

@@ -503,15 +503,6 @@ namespace MagnetMadness.Scenes.InGame
                     _distortionSpawner.IsSpawning = false;
                     _gameplayLayer.RemoveAllChildrenByTag((int)GameNodeTags.Distortion, true);
 
-                    // Move all waves back to start
-                    var waves = _gameplayLayer.Children.OfType<Wave>().ToList();
-                    for (int i = 0; i < waves.Count; i++)
-                    {
-                        waves[i].PositionY = 2560 + 1280 * i;
-                        waves[i].PopulateWave();
-                        waves[i].Velocity.Y = -60 * 15f;
-                    }
-
                     _gameplayLayer.Visible = false;
                     _backgroundLayer.IsBackgroundVisible = false;
 
@@ -538,6 +529,15 @@ namespace MagnetMadness.Scenes.InGame
                     Score = 0;
                     OrbsCollected = 0;
                     _scoreMultiplier = 1;
+
+                    // Move all waves back to start
+                    var waves = _gameplayLayer.Children.OfType<Wave>().ToList();
+                    for (int i = 0; i < waves.Count; i++)
+                    {
+                        waves[i].PositionY = 2560 + 1280 * i;
+                        waves[i].PopulateWave();
+                        waves[i].Velocity.Y = -60 * 15f;
+                    }
                     break;
                 case GameState.Paused:
                     _pauseButtonSprite.Visible = false;
