@@ -117,6 +117,9 @@ namespace MagnetMadness.Droid
 
         public void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
+            // Any result of the resolution screen ends it, so a later failure may offer it again.
+            if (requestCode == RC_RESOLVE)
+                _resolving = false;
 
             // A connection is retried only when the user finished the resolution successfully. The
             // results of the leaderboard and achievement screens are ignored.

@@ -184,8 +184,8 @@ namespace MagnetMadness.Entities
 
         /// <summary>
         /// Rebuilds the frame lists from the cached sheets, for example after AvatarId changes, and
-        /// rebuilds the animations. Unlike CreateSprites, it does not sort the frames, so their
-        /// order is whatever the sheet returns.
+        /// rebuilds the animations. Like CreateSprites, it sorts the frames, so the fixed frame
+        /// indices pick the same frames.
         /// </summary>
         public void RefreshSprites()
         {
@@ -193,6 +193,7 @@ namespace MagnetMadness.Entities
                 this.AvatarId > 7
                     ? this._avatarSheets[1].Frames.Where(x => x.TextureFilename.Contains(this.AvatarId.ToString())).ToList()
                     : this._avatarSheets[0].Frames.Where(x => x.TextureFilename.Contains(this.AvatarId.ToString())).ToList();
+            frames.Sort(GameDelegate.CompareSpriteFrames);
 
             this._avatarFrames = new Dictionary<AvatarColour, List<CCSpriteFrame>>
                                      {

@@ -24,6 +24,7 @@ namespace MagnetMadness.Entities
         private CCActionState _shakeActionState;
         private CCActionState _powerDownState;
         private CCActionState _fadeActionState;
+        private CCPoint _shakeStartPosition;
 
         public CCSpriteFrame DefaultFrame;
 
@@ -84,7 +85,8 @@ namespace MagnetMadness.Entities
         public void RunShakeAction()
         {
             // The shake moves the wall node while the fade runs on the sprite, so the two actions
-            // run at the same time.
+            // run at the same time. Where it starts is kept, so that a stop puts the wall back.
+            _shakeStartPosition = Position;
             _shakeActionState = RunAction(_shakeAction);
             _fadeActionState = _sprite.RunAction(_fadeAction);
         }
@@ -93,6 +95,8 @@ namespace MagnetMadness.Entities
         {
             StopAction(_shakeActionState);
             _sprite.StopAction(_fadeActionState);
+            if (_shakeActionState != null)
+                Position = _shakeStartPosition;
             _shakeActionState = null;
         }
 

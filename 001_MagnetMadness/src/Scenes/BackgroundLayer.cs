@@ -112,19 +112,20 @@ namespace MagnetMadness.Scenes
             for (int i = 0; i < _backgroundNodes.Length; ++i)
             {
                 // Once a sprite is fully below the bottom edge it jumps to the top of the stack:
-                // half height plus 5 heights, e.g. height 400 puts it at 200 + 2000 = 2200.
+                // up 6 heights, so the part of a step that took it past the edge is kept, e.g.
+                // height 400 puts -205 at 2195.
                 if (_backgroundNodes[i].PositionY <= -(_backgroundNodes[i].ContentSize.Height / 2.0f))
                 {
-                    // The factor 5 equals the count minus one, so changing the six sprites needs
-                    // this changed too.
-                    _backgroundNodes[i].PositionY = _backgroundNodes[i].ContentSize.Height / 2.0f + _backgroundNodes[i].ContentSize.Height * 5f;
+                    // The factor 6 equals the count, so changing the six sprites needs this
+                    // changed too.
+                    _backgroundNodes[i].PositionY += _backgroundNodes[i].ContentSize.Height * 6f;
                 }
 
                 _backgroundNodes[i].PositionY += -300f * dt;
 
                 if (_backgroundLines[i].PositionY <= -(_backgroundLines[i].ContentSize.Height / 2.0f))
                 {
-                    _backgroundLines[i].PositionY = _backgroundLines[i].ContentSize.Height / 2.0f + _backgroundLines[i].ContentSize.Height * 5f;
+                    _backgroundLines[i].PositionY += _backgroundLines[i].ContentSize.Height * 6f;
                 }
 
                 _backgroundLines[i].PositionY += -300f * dt;

@@ -267,6 +267,7 @@ namespace MagnetMadness.Scenes.InGame
                 // never fall faster than that.
                 double newSpeed = wave.Velocity.Y - 80 * System.Math.Pow(2, -0.2f * _gameTimeElapsed) * deltaTime;
                 wave.Velocity.Y = (float)(newSpeed < -1400f ? -1400f : newSpeed);
+                float lastPositionY = wave.PositionY;
                 wave.Update(deltaTime);
 
                 // Check for tutorial orb target
@@ -304,8 +305,9 @@ namespace MagnetMadness.Scenes.InGame
                     }
                 }
 
-                // Reset wave
-                if (wave.PositionY < -1280f)
+                // Reset wave. A tutorial wave, which stays below, counts only in the frame it
+                // passes.
+                if (wave.PositionY < -1280f && (isTutorialWave == null || lastPositionY >= -1280f))
                 {
                     // All entities passed
                     if (wave.ContainsFragment || wave.ContainsOrb)
