@@ -85,11 +85,11 @@ namespace MagnetMadness.Entities
 
             this._flowDownAction = new CCMoveTo(4, this._flowDownPositionEnd);
 
-            CCMoveBy shakeLeft = new CCMoveBy(0.05f, new CCPoint(5, 0));
-            CCMoveBy shakeRight = new CCMoveBy(0.05f, new CCPoint(-5, 0));
+            CCMoveBy shakeRight = new CCMoveBy(0.05f, new CCPoint(5, 0));
+            CCMoveBy shakeLeft = new CCMoveBy(0.05f, new CCPoint(-5, 0));
             // Each step moves 5 units and is undone immediately, so one 0.2 s shake cycle always
             // ends where it began and adds no drift to the flow move.
-            CCSequence shake = new CCSequence(shakeRight, shakeRight.Reverse(), shakeLeft, shakeLeft.Reverse());
+            CCSequence shake = new CCSequence(shakeLeft, shakeLeft.Reverse(), shakeRight, shakeRight.Reverse());
             this._shakeAction = new CCRepeatForever(shake);
 
             // Opacity pulses between 75 and 255 with a 2 s period. Only the sprite fades; the

@@ -16,7 +16,7 @@ namespace MagnetMadness.Entities
     {
         #region Fields
 
-        private readonly Fragment[] _fragmets;
+        private readonly Fragment[] _fragments;
 
         #endregion
 
@@ -28,7 +28,7 @@ namespace MagnetMadness.Entities
             {
                 // Vacuously true for an empty array, but the constructor always creates five
                 // fragments.
-                return this._fragmets.Count(f => f.IsAcquired) == this._fragmets.Length;
+                return this._fragments.Count(f => f.IsAcquired) == this._fragments.Length;
             }
         }
 
@@ -36,7 +36,7 @@ namespace MagnetMadness.Entities
         {
             get
             {
-                return this._fragmets.Count(f => f.IsDead) == this._fragmets.Length;
+                return this._fragments.Count(f => f.IsDead) == this._fragments.Length;
             }
         }
 
@@ -49,7 +49,7 @@ namespace MagnetMadness.Entities
         public FragmentCluster()
             : base(EntityType.FragmentCluster)
         {
-            this._fragmets = new Fragment[5];
+            this._fragments = new Fragment[5];
             this.CreateSprites();
 
             this.Velocity.Y = -900;
@@ -66,40 +66,40 @@ namespace MagnetMadness.Entities
             this.IsRight = xMultiplier == 1;
             var height = CCTextureCache.SharedTextureCache.AddImage("frag_small").PixelsHigh;
 
-            float height1 = 0;
-            for (int i = 0; i < this._fragmets.Length; i++)
+            float clusterHeight = 0;
+            for (int i = 0; i < this._fragments.Length; i++)
             {
-                FragmentType fragType = i == this._fragmets.Length - 1 ? FragmentType.Large : FragmentType.Small;
+                FragmentType fragType = i == this._fragments.Length - 1 ? FragmentType.Large : FragmentType.Small;
 
                 // Stacks fragments at one-height-plus-35 steps centred on 0, so index 2 sits at y
                 // = 0. The last, big fragment is raised a further 32.
-                this._fragmets[i] = new Fragment(fragType) { PositionY = -2.5f * (height + 35) + (i * (height + 35)) };
+                this._fragments[i] = new Fragment(fragType) { PositionY = -2.5f * (height + 35) + (i * (height + 35)) };
 
-                if (i == this._fragmets.Length - 1)
+                if (i == this._fragments.Length - 1)
                 {
-                    this._fragmets[i].PositionY += 32;
+                    this._fragments[i].PositionY += 32;
                 }
 
-                this._fragmets[i].RunAction(new CCRepeatForever(new CCRotateBy(4, 360)));
+                this._fragments[i].RunAction(new CCRepeatForever(new CCRotateBy(4, 360)));
 
-                this.AddChild(this._fragmets[i]);
+                this.AddChild(this._fragments[i]);
 
                 // The content height is estimated with 30 spacing while positions use 35, so it
                 // does not match the exact layout.
-                height1 += this._fragmets[i].ContentSize.Height + 30;
+                clusterHeight += this._fragments[i].ContentSize.Height + 30;
             }
 
             // Moves the upper three fragments down 36 and shifts x outward step by step, so the
             // cluster bends toward the side given by xMultiplier.
-            this._fragmets[2].PositionY -= 36;
-            this._fragmets[3].PositionY -= 36;
-            this._fragmets[4].PositionY -= 36;
-            this._fragmets[1].PositionX = 0 + (xMultiplier * 62);
-            this._fragmets[2].PositionX = 0 + (xMultiplier * 160);
-            this._fragmets[3].PositionX = 0 + (xMultiplier * 225);
-            this._fragmets[4].PositionX = 0 + (xMultiplier * 250);
+            this._fragments[2].PositionY -= 36;
+            this._fragments[3].PositionY -= 36;
+            this._fragments[4].PositionY -= 36;
+            this._fragments[1].PositionX = 0 + (xMultiplier * 62);
+            this._fragments[2].PositionX = 0 + (xMultiplier * 160);
+            this._fragments[3].PositionX = 0 + (xMultiplier * 225);
+            this._fragments[4].PositionX = 0 + (xMultiplier * 250);
 
-            this.ContentSize = new CCSize(225, height1);
+            this.ContentSize = new CCSize(225, clusterHeight);
         }
 
         /// <summary>
@@ -108,18 +108,18 @@ namespace MagnetMadness.Entities
         /// </summary>
         public override bool CheckCollision(CCRect rect)
         {
-            foreach (Fragment fragmet in this._fragmets)
+            foreach (Fragment fragment in this._fragments)
             {
-                if (fragmet.IsAcquired)
+                if (fragment.IsAcquired)
                 {
                     continue;
                 }
 
                 // Collision only if fragment has no acquired animation
                 if (
-                    fragmet.BoundingBoxTransformedToWorld.IntersectsRect(rect))
+                    fragment.BoundingBoxTransformedToWorld.IntersectsRect(rect))
                 {
-                    fragmet.RunAcquiredAction();
+                    fragment.RunAcquiredAction();
 
                     // A fragment was hit. Inform the calling object and handle collision.
                     return true;

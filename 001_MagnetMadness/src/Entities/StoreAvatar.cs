@@ -76,15 +76,15 @@ namespace MagnetMadness.Entities
             _shakeAction = new Lazy<CCAction>(() =>
             {
                 const float shakeTime = 0.06f;
-                const float orbDisplacement = 10f;
+                const float shakeDisplacement = 10f;
                 const int maxShakes = 3;
 
                 // Each pass moves right 10, left 20 and right 10, so it ends where it started.
                 // Three passes take 0.54 s.
                 var sequence = new CCSequence(
-                    new CCMoveBy(shakeTime, new CCPoint(orbDisplacement, 0)),
-                    new CCMoveBy(shakeTime, new CCPoint(-2 * orbDisplacement, 0)),
-                    new CCMoveBy(shakeTime, new CCPoint(orbDisplacement, 0)));
+                    new CCMoveBy(shakeTime, new CCPoint(shakeDisplacement, 0)),
+                    new CCMoveBy(shakeTime, new CCPoint(-2 * shakeDisplacement, 0)),
+                    new CCMoveBy(shakeTime, new CCPoint(shakeDisplacement, 0)));
 
                 var repeat = new CCRepeat(sequence, maxShakes)
                 {

@@ -13,19 +13,19 @@ namespace MagnetMadness.Entities.Spawners
         protected override void Spawn()
         {
             var fragmentCluster = new FragmentCluster();
-            var laserOffset = fragmentCluster.BoundingBox.Size.Width / 1.5f;
+            var clusterOffset = fragmentCluster.BoundingBox.Size.Width / 1.5f;
             // Keeps the cluster at least width/1.5 in from each side of the spawn area.
-            fragmentCluster.PositionX = CCRandom.GetRandomFloat(SpawnRect.Origin.X + laserOffset, SpawnRect.Origin.X + SpawnRect.Size.Width - laserOffset);
+            fragmentCluster.PositionX = CCRandom.GetRandomFloat(SpawnRect.Origin.X + clusterOffset, SpawnRect.Origin.X + SpawnRect.Size.Width - clusterOffset);
 
             if (fragmentCluster.IsRight)
             {
                 // Nudges a right-facing cluster left and a left-facing one right by a third of its
                 // width.
-                fragmentCluster.PositionX -= laserOffset/2f;
+                fragmentCluster.PositionX -= clusterOffset/2f;
             }
             else
             {
-                fragmentCluster.PositionX += laserOffset/2f;
+                fragmentCluster.PositionX += clusterOffset/2f;
             }
 
             // Places the bottom of the cluster on the spawn area's lower edge.

@@ -45,22 +45,22 @@ namespace MagnetMadness.Entities.Waves
 
         private FragmentCluster CreateFragmentCluster(Laser laser)
         {
-            var fragment = new FragmentCluster();
-            var fragmentOffset = fragment.BoundingBox.Size.Width / 1.5f;
-            fragment.PositionX = CCRandom.GetRandomFloat(fragmentOffset, _spawnRect.Width - fragmentOffset);
+            var fragmentCluster = new FragmentCluster();
+            var fragmentOffset = fragmentCluster.BoundingBox.Size.Width / 1.5f;
+            fragmentCluster.PositionX = CCRandom.GetRandomFloat(fragmentOffset, _spawnRect.Width - fragmentOffset);
 
-            if (fragment.IsRight)
+            if (fragmentCluster.IsRight)
             {
-                fragment.PositionX -= fragmentOffset / 2f;
+                fragmentCluster.PositionX -= fragmentOffset / 2f;
             }
             else
             {
-                fragment.PositionX += fragmentOffset / 2f;
+                fragmentCluster.PositionX += fragmentOffset / 2f;
             }
 
-            fragment.PositionY = CCRandom.GetRandomFloat(fragment.ContentSize.Height / 1.5f, _spawnRect.Height - laser.SpawnRect.Size.Height - fragment.ContentSize.Height / 1.5f);
+            fragmentCluster.PositionY = CCRandom.GetRandomFloat(fragmentCluster.ContentSize.Height / 1.5f, _spawnRect.Height - laser.SpawnRect.Size.Height - fragmentCluster.ContentSize.Height / 1.5f);
 
-            return fragment;
+            return fragmentCluster;
         }
 
         private Orb CreateOrb(Laser laser)

@@ -271,10 +271,10 @@ namespace MagnetMadness.Scenes.InGame
                 wave.Update(deltaTime);
 
                 // Check for tutorial orb target
-                var isTutorialWave = wave as TutorialWave;
+                var tutorialWave = wave as TutorialWave;
                 // The tutorial darkening starts once, when the orb wave passes 2380. The action
                 // tag check stops it from being queued again each frame.
-                if (wave.ContainsOrb && isTutorialWave != null && wave.PositionY < 2380f && _tutorialLayer.GetActionState((int)CCActionTag.ColorFade) == null)
+                if (wave.ContainsOrb && tutorialWave != null && wave.PositionY < 2380f && _tutorialLayer.GetActionState((int)CCActionTag.ColorFade) == null)
                 {
                     _tutorialLayer.RunAction(new CCFadeTo(0.5f, 200) { Tag = (int)CCActionTag.ColorFade });
                 }
@@ -298,16 +298,16 @@ namespace MagnetMadness.Scenes.InGame
                 // Check for bonus collisions
                 if (wave.ContainsFragment && !wave.FragmentsCollected)
                 {
-                    var fragments = wave.Children.OfType<FragmentCluster>().FirstOrDefault();
-                    if (fragments != null)
+                    var fragmentCluster = wave.Children.OfType<FragmentCluster>().FirstOrDefault();
+                    if (fragmentCluster != null)
                     {
-                        UpdateFragments(fragments);
+                        UpdateFragments(fragmentCluster);
                     }
                 }
 
                 // Reset wave. A tutorial wave, which stays below, counts only in the frame it
                 // passes.
-                if (wave.PositionY < -1280f && (isTutorialWave == null || lastPositionY >= -1280f))
+                if (wave.PositionY < -1280f && (tutorialWave == null || lastPositionY >= -1280f))
                 {
                     // All entities passed
                     if (wave.ContainsFragment || wave.ContainsOrb)
@@ -421,35 +421,35 @@ namespace MagnetMadness.Scenes.InGame
             }
         }
 
-        private void UpdateFragments(FragmentCluster fragment)
+        private void UpdateFragments(FragmentCluster fragmentCluster)
         {
-            if (fragment == null)
+            if (fragmentCluster == null)
             {
                 return;
             }
-            var fragPos = fragment.BoundingBoxTransformedToWorld.Origin;
+            var fragPos = fragmentCluster.BoundingBoxTransformedToWorld.Origin;
             // A cluster is dropped once it passes -30 or is dead. The multiplier resets only on a
             // real miss, meaning the cluster passed -30 while not fully collected.
-            if (fragPos.Y <= -30f || fragment.IsDead)
+            if (fragPos.Y <= -30f || fragmentCluster.IsDead)
             {
                 // Missed them
-                if (fragPos.Y <= -30f && !fragment.IsAllAcquired)
+                if (fragPos.Y <= -30f && !fragmentCluster.IsAllAcquired)
                 {
                     // Reset multiplier when player misses platform, e.g player's fault
                     _scoreMultiplier = 1;
                 }
                 _fragCount = 0;
-                fragment.RemoveFromParent(true);
+                fragmentCluster.RemoveFromParent(true);
             }
-            else if (!fragment.IsAllAcquired)
+            else if (!fragmentCluster.IsAllAcquired)
             {
                 // Check for fragment collision
-                if (!fragment.CheckCollision(_playerAvatar.CollisionRect)) return;
+                if (!fragmentCluster.CheckCollision(_playerAvatar.CollisionRect)) return;
                 // The fragment sound gets the running count for this cluster, starting at 1.
                 SfxManager.PlayFragmentEffect(++_fragCount);
 
                 // Delete cluster when collected and show bonus indicator
-                if (!fragment.IsAllAcquired) return;
+                if (!fragmentCluster.IsAllAcquired) return;
                 _fragCount = 0;
                 // The multiplier rises by one per completed cluster and is capped at 4.
                 if (_scoreMultiplier < 4)

@@ -31,7 +31,7 @@ namespace MagnetMadness.Scenes.Menu
 
         bool _playTransitionStarted;
 
-        public bool IsNoAdsButtonVisisble {
+        public bool IsNoAdsButtonVisible {
             get { return _noAdsSprite.Visible; }
             set { _noAdsSprite.Visible = value; }
         }
@@ -238,11 +238,11 @@ namespace MagnetMadness.Scenes.Menu
 
             // This action object is run again by the achievements button below, as is storeAction
             // by the leaderboard button; both start 0.15 seconds later.
-            var playAction = new CCParallel(
+            var optionsAction = new CCParallel(
                 new CCEaseIn(new CCMoveBy(0.8f, new CCPoint(500, 0)), 0.8f),
                 new CCFadeOut(0.5f)
             );
-            _optionsSprite.RunAction(playAction);
+            _optionsSprite.RunAction(optionsAction);
 
             var storeAction = new CCParallel(
                 new CCEaseIn(new CCMoveBy(0.8f, new CCPoint(-500, 0)), 0.8f),
@@ -252,7 +252,7 @@ namespace MagnetMadness.Scenes.Menu
 
             _achieveSprite.RunAction(new CCSequence(
                 new CCDelayTime(0.15f),
-                playAction
+                optionsAction
             ));
 
             _boardsSprite.RunAction(new CCSequence(

@@ -13,7 +13,7 @@ namespace MagnetMadness.Scenes.Menu
     /// </summary>
     class MenuScene : FadeScene
     {
-        public BackgroundLayer _backgroundLayer { get; set; }
+        public BackgroundLayer BackgroundLayer { get; set; }
         private Avatar _playerAvatar;
         private CCLayer _menuLayer;
         private PreGameLayer _tutorialLayer;
@@ -37,8 +37,8 @@ namespace MagnetMadness.Scenes.Menu
                 GameDelegate.Container.Resolve<IAdService>().SetBannerVisible(true);
             }
 
-            _backgroundLayer = new BackgroundLayer();
-            AddLayer(_backgroundLayer, 0, 0);
+            BackgroundLayer = new BackgroundLayer();
+            AddLayer(BackgroundLayer, 0, 0);
 
             _playerAvatar = new Avatar(GameStateVars.Current.CurrentAvatarId) {
                 PositionY = 10,
@@ -46,7 +46,7 @@ namespace MagnetMadness.Scenes.Menu
                 AnchorPoint = CCPoint.AnchorMiddleTop
             };
 
-            _backgroundLayer.AddChild(_playerAvatar);
+            BackgroundLayer.AddChild(_playerAvatar);
 
             _menuLayer = new MenuLayer();
             AddLayer(_menuLayer, 0, 0);
@@ -69,7 +69,7 @@ namespace MagnetMadness.Scenes.Menu
         {
             // Disposes layers and drops the menu sheet; CreateSprites loads it again the next time
             // a MenuLayer is built.
-            _backgroundLayer.Dispose();
+            BackgroundLayer.Dispose();
             _menuLayer.Dispose();
 
             CCSpriteSheetCache.Instance.Remove("main_menu_sprite");
@@ -98,7 +98,7 @@ namespace MagnetMadness.Scenes.Menu
                 return;
 
             if (_menuLayer != null)
-                ((MenuLayer)_menuLayer).IsNoAdsButtonVisisble = false;
+                ((MenuLayer)_menuLayer).IsNoAdsButtonVisible = false;
         }
     }
 }
