@@ -287,7 +287,7 @@ namespace MagnetMadness.Entities
 
             // The same action instance is reused for every blink. Only the Dead state blocks a
             // blink, so one can start during a landing animation.
-            this._avatarSprite.RunAction(this._avatarAnimations[this._avatarColourState][1]);
+            this._avatarSprite.RunAction(this._avatarAnimations[this._avatarColourState][(int)AvatarAnimations.Blinking]);
         }
 
         public void RunLandingAction()
@@ -297,7 +297,7 @@ namespace MagnetMadness.Entities
                 return;
             }
 
-            this._avatarSprite.RunAction(this._avatarAnimations[this._avatarColourState][0]);
+            this._avatarSprite.RunAction(this._avatarAnimations[this._avatarColourState][(int)AvatarAnimations.Landing]);
             // Landing is the only move-state path back to Idle. That is why the swing branches
             // below call it just once, when the arc end is reached while still in a moving state.
             this._avatarState = AvatarState.Idle;

@@ -52,7 +52,7 @@ namespace MagnetMadness.Entities
             this._fragments = new Fragment[5];
             this.CreateSprites();
 
-            this.Velocity.Y = -900;
+            this.Velocity.Y = -GameConstants.FragmentBaseSpeed;
             this.Acceleration = new CCPoint(0, 0);
         }
 

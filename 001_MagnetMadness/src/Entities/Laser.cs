@@ -49,7 +49,7 @@ namespace MagnetMadness.Entities
             this.ObstacleType = ObstacleType.Laser;
             this.CreateSprites(appendTutorialText);
 
-            this.Velocity.Y = -900f;
+            this.Velocity.Y = -GameConstants.LaserBaseSpeed;
             this.Acceleration = new CCPoint(0f, 0f);
         }
 

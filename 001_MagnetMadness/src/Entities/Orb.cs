@@ -24,7 +24,7 @@ namespace MagnetMadness.Entities
             : base(EntityType.Orb)
         {
             Type = type;
-            Velocity.Y = -900;
+            Velocity.Y = -GameConstants.OrbBaseSpeed;
 
             CreateSprites(appendTutorialText);
         }

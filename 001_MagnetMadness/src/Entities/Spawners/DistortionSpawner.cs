@@ -12,7 +12,7 @@ namespace MagnetMadness.Entities.Spawners
         {
             SpawnRect = spawnRect;
             _backgroundLayer = backgroundLayer;
-            SpawnInterval = 5;
+            SpawnInterval = GameConstants.DistortionSpawnInterval;
         }
 
         protected override void Spawn()

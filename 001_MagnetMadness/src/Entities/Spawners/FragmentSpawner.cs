@@ -7,7 +7,7 @@ namespace MagnetMadness.Entities.Spawners
         public FragmentSpawner(CCRect spawnRect)
         {
             SpawnRect = spawnRect;
-            SpawnInterval = 2;
+            SpawnInterval = GameConstants.FragmentSpawnInterval;
         }
 
         protected override void Spawn()

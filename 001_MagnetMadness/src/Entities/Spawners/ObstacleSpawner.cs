@@ -7,7 +7,7 @@ namespace MagnetMadness.Entities.Spawners
         public ObstacleSpawner(CCRect spawnRect)
         {
             SpawnRect = spawnRect;
-            SpawnInterval = 2;
+            SpawnInterval = GameConstants.LaserSpawnInterval;
         }
 
         protected override void Spawn()

@@ -8,7 +8,7 @@ namespace MagnetMadness.Entities.Spawners
         public OrbSpawner(CCRect spawnRect)
         {
             SpawnRect = spawnRect;
-            SpawnInterval = 2;
+            SpawnInterval = GameConstants.OrbSpawnInterval;
             IsSpawning = true;
         }
 

@@ -223,7 +223,7 @@ namespace MagnetMadness.Scenes.InGame
                     var wave = new TutorialWave(spawnRect)
                     {
                         PositionX = minSpawnX,
-                        PositionY = 2560 + 1280 * i,
+                        PositionY = GameConstants.ScreenHeight + 1280 * i,
                         ContainsOrb = i == 0,
                         LaserCount = i == 0 ? 0 : 1,
                     };
@@ -536,7 +536,7 @@ namespace MagnetMadness.Scenes.InGame
                     var waves = _gameplayLayer.Children.OfType<Wave>().ToList();
                     for (int i = 0; i < waves.Count; i++)
                     {
-                        waves[i].PositionY = 2560 + 1280 * i;
+                        waves[i].PositionY = GameConstants.ScreenHeight + 1280 * i;
                         waves[i].PopulateWave();
                         waves[i].Velocity.Y = -60 * 15f;
                     }
@@ -741,7 +741,7 @@ namespace MagnetMadness.Scenes.InGame
                 var wave = new Wave(spawnRect)
                 {
                     PositionX = minSpawnX,
-                    PositionY = 2560 + 1280 * i,
+                    PositionY = GameConstants.ScreenHeight + 1280 * i,
                     ContainsOrb = i == 0,
                     ContainsFragment = i == 2
                 };
