@@ -66,21 +66,21 @@ namespace MagnetMadness.Droid
         public void SetBannerVisible(bool visible)
         {
             // View changes must run on the UI thread, because callers may be on the game thread.
-            _activity.RunOnUiThread(new Action(() =>
+            _activity.RunOnUiThread(() =>
             {
                 _bannerAd.Visibility = visible ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
-            }));
+            });
         }
 
         public void RunInterstitial()
         {
-            _activity.RunOnUiThread(new Action(() =>
+            _activity.RunOnUiThread(() =>
             {
                 // If no interstitial has loaded yet, nothing is shown and no new request is made
                 // here.
                 if (_interstitialAd.IsLoaded)
                     _interstitialAd.Show();
-            }));
+            });
         }
 
         public void RequestInterstitial()

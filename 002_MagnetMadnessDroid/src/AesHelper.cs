@@ -40,17 +40,17 @@ namespace MagnetMadness.Droid
             if (plainText == null || plainText.Length <= 0)
             {
                 // An empty string is rejected too, with an ArgumentNullException.
-                throw new ArgumentNullException(String.Format("{0}", nameof(plainText)));
+                throw new ArgumentNullException(nameof(plainText));
             }
 
             if (key == null || key.Length == 0)
             {
-                throw new ArgumentNullException(String.Format("{0}", nameof(key)));
+                throw new ArgumentNullException(nameof(key));
             }
 
             if (iv == null || iv.Length == 0)
             {
-                throw new ArgumentNullException(String.Format("{0}", nameof(iv)));
+                throw new ArgumentNullException(nameof(iv));
             }
 
             // Create an Aes object with the specified key and IV.
@@ -100,15 +100,15 @@ namespace MagnetMadness.Droid
             // Check arguments.
             if (cipherText == null || cipherText.Length == 0)
             {
-                throw new ArgumentNullException(String.Format("{0}", nameof(cipherText)));
+                throw new ArgumentNullException(nameof(cipherText));
             }
             if (key == null || key.Length == 0)
             {
-                throw new ArgumentNullException(String.Format("{0}", nameof(key)));
+                throw new ArgumentNullException(nameof(key));
             }
             if (iv == null || iv.Length == 0)
             {
-                throw new ArgumentNullException(String.Format("{0}", nameof(iv)));
+                throw new ArgumentNullException(nameof(iv));
             }
 
             // Declare the string used to hold the decrypted text.

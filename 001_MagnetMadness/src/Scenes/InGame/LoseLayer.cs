@@ -82,9 +82,9 @@ namespace MagnetMadness.Scenes.InGame
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };
 
-            _likeButton = new CCSprite((_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("like_button"))));
+            _likeButton = new CCSprite(_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("like_button")));
 
-            _shareButton = new CCSprite((_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("share_button"))));
+            _shareButton = new CCSprite(_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("share_button")));
 
             // Shakes 5 right, 10 left, 5 right every 0.42 s, so the net offset per cycle is zero
             // and the button returns to its start.
@@ -96,17 +96,17 @@ namespace MagnetMadness.Scenes.InGame
             _likeButton.RunAction(repeatAction);
             _shareButton.RunAction(repeatAction);
 
-            _homeButtonSprite = new CCSprite((_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("home_button"))))
+            _homeButtonSprite = new CCSprite(_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("home_button")))
             {
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };
 
-            _optionsButtonSprite = new CCSprite((_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("options_button"))))
+            _optionsButtonSprite = new CCSprite(_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("options_button")))
             {
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };
 
-            _playButtonSprite = new CCSprite((_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("play_button"))))
+            _playButtonSprite = new CCSprite(_scoreScreenSheet.Frames.First(f => f.TextureFilename.Contains("play_button")))
             {
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };

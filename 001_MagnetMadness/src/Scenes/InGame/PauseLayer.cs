@@ -38,14 +38,14 @@ namespace MagnetMadness.Scenes.InGame
 
             _pauseScreenSheet = sheetCache.AddSpriteSheet("paused_sprite.plist", "paused_sprite");
 
-            _playButton = new CCSprite((_pauseScreenSheet.Frames.First(f => f.TextureFilename.Contains("resume_button"))))
+            _playButton = new CCSprite(_pauseScreenSheet.Frames.First(f => f.TextureFilename.Contains("resume_button")))
             {
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };
 
             _pausedText = new CCSprite(_pauseScreenSheet.Frames.First(f => f.TextureFilename.Contains("paused_text")));
 
-            _homeButton = new CCSprite((_pauseScreenSheet.Frames.First(f => f.TextureFilename.Contains("home_button"))))
+            _homeButton = new CCSprite(_pauseScreenSheet.Frames.First(f => f.TextureFilename.Contains("home_button")))
             {
                 BlendFunc = CCBlendFunc.NonPremultiplied
             };
