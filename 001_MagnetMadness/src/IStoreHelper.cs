@@ -8,6 +8,6 @@ namespace MagnetMadness
         string StorePageUrl { get; }
 
         void OpenStorePage();
-        void OpenFacebokPage();
+        void OpenFacebookPage();
     }
 }

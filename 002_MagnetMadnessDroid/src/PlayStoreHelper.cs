@@ -45,11 +45,6 @@ namespace MagnetMadness.Droid
             }
         }
 
-        public void OpenFacebokPage()
-        {
-            return;
-        }
-
         private Intent CreateRateIntentFromUrl(string url)
         {
             //prepare link to app in Google or Amazon Play app store
