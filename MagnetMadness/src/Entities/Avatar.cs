@@ -220,7 +220,7 @@ namespace MagnetMadness.Entities
 
             CCAnimate blueAnimation = new CCAnimate(new CCAnimation(this._avatarFrames[AvatarColour.Blue].GetRange(1, 3), 0.06f));
 
-            var animations =
+            this._avatarAnimations =
                 new Dictionary<AvatarColour, List<CCAction>>
                     {
                         {
@@ -254,7 +254,6 @@ namespace MagnetMadness.Entities
                                 }
                         }
                     };
-            this._avatarAnimations = animations;
         }
 
         public void RunDeathAction()

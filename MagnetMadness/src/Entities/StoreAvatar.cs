@@ -86,12 +86,10 @@ namespace MagnetMadness.Entities
                     new CCMoveBy(shakeTime, new CCPoint(-2 * shakeDisplacement, 0)),
                     new CCMoveBy(shakeTime, new CCPoint(shakeDisplacement, 0)));
 
-                var repeat = new CCRepeat(sequence, maxShakes)
+                return new CCRepeat(sequence, maxShakes)
                 {
                     Tag = 1
                 };
-
-                return repeat;
             });
         }
 

@@ -57,7 +57,7 @@ namespace MagnetMadness.Scenes
 			CCSpriteFontCache.SharedSpriteFontCache.RegisterFont( "Fonts/gotham", 50, 70, 106, 124 );
 			// Building a throwaway label at size 50 makes the font load during the splash rather
 			// than on first use.
-			var labelTest = new CCLabel("", "Fonts/gotham", 50);
+			new CCLabel("", "Fonts/gotham", 50);
 
             CCTextureCache.SharedTextureCache.AddImage( "background" );
 			CCTextureCache.SharedTextureCache.AddImage("frag_small");

@@ -230,7 +230,7 @@ namespace MagnetMadness.Scenes.Menu
         /// Plays the exit animation; only the logo action is awaited, so the method finishes when
         /// the logo's 0.8 second move ends.
         /// </summary>
-        async System.Threading.Tasks.Task DoPlayTransition() {
+        async Task DoPlayTransition() {
             _playSprite.RunAction(new CCParallel(
                 new CCScaleBy(0.8f, 2.0f),
                 new CCFadeOut(0.5f)
